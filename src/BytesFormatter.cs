@@ -39,9 +39,8 @@ namespace N3tShark
 				for(j = 0; j < 16 && i*16 + j < vb.Length; j++)
 				{
 					strHexCodes += vb[i*16 + j].ToString("x2").ToUpper() + " ";
-					// Each byte is shown as the char of the same code, so control bytes go into
-					// the text unchanged.
-					strChars += (char)vb[i*16 + j];
+					// Each byte is shown as the char of the same code, a control byte as '.'.
+					strChars += char.IsControl((char)vb[i*16 + j]) ? '.' : (char)vb[i*16 + j];
 				}
 
 				// With two spaces between fields, a full row is 4 + 2 + 48 + 1 + 16 = 71
