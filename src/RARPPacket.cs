@@ -19,7 +19,7 @@ namespace N3tShark
         public RARPPacket(byte[] vbTargetMACAddress)
         {
             this.bTimedOut = false;
-            this.vbPacket = new byte[28];
+            this.vbPacket = new byte[42];
             this.vbTargetMACAddress = vbTargetMACAddress;
 
             // Every adapter with a hardware address overwrites the previous one, so the last one
@@ -33,44 +33,55 @@ namespace N3tShark
                 {
                     this.vbSourceMACAddress = this.Mac2Byte((objMO["MacAddress"].ToString()));
                 }
+                objMO?.Dispose();
             }
+            objMOC.Dispose();
+            objMC.Dispose();
 
             IPHostEntry IPHOST = Dns.GetHostByName(Dns.GetHostName());
             
             // Address is a long, so GetBytes yields eight bytes; only the first four are copied
             // into the packet.
             this.vbSourceIPAddress = BitConverter.GetBytes(IPHOST.AddressList[0].Address);
-            this.vbPacket[0] = 0x00; // hardware type = ethernet
-            this.vbPacket[1] = 0x01; // hardware type = ethernet
-            this.vbPacket[2] = 0x08; // protocol type
-            this.vbPacket[3] = 0x00; // protocol type
-            this.vbPacket[4] = 0x06; // length on MAC address
-            this.vbPacket[5] = 0x04; // length on IP address
-            this.vbPacket[6] = 0x00; // opcode
-            this.vbPacket[7] = 0x03; // opcode RARP-Request
-            // Layout after the header: sender hardware 8-13, sender IP 14-17, target hardware
-            // 18-23, target IP 24-27 (left zero for the reply to fill).
+            // Ethernet header: broadcast destination 0-5, sender hardware 6-11, type RARP 12-13.
+            for (int i = 0; i < 6; i++)
+            {
+                this.vbPacket[i] = 0xFF;
+                this.vbPacket[i + 6] = vbSourceMACAddress[i];
+            }
+            this.vbPacket[12] = 0x80; // type = RARP
+            this.vbPacket[13] = 0x35; // type = RARP
+            this.vbPacket[14] = 0x00; // hardware type = ethernet
+            this.vbPacket[15] = 0x01; // hardware type = ethernet
+            this.vbPacket[16] = 0x08; // protocol type
+            this.vbPacket[17] = 0x00; // protocol type
+            this.vbPacket[18] = 0x06; // length on MAC address
+            this.vbPacket[19] = 0x04; // length on IP address
+            this.vbPacket[20] = 0x00; // opcode
+            this.vbPacket[21] = 0x03; // opcode RARP-Request
+            // Layout after the header: sender hardware 22-27, sender IP 28-31, target hardware
+            // 32-37, target IP 38-41 (left zero for the reply to fill).
             int current = 0;
 
-            for (int i = 8; i < 14; i++)
+            for (int i = 22; i < 28; i++)
             {
                 this.vbPacket[i] = vbSourceMACAddress[current];
                 current++;
             }
             current = 0;
-            for (int i = 14; i < 18; i++)
+            for (int i = 28; i < 32; i++)
             {
                 this.vbPacket[i] = vbSourceIPAddress[current];
                 current++;
             }
             current = 0;
-            for (int i = 18; i < 24; i++)
+            for (int i = 32; i < 38; i++)
             {
                 // The target address must have at least six bytes or this loop throws.
                 this.vbPacket[i] = vbTargetMACAddress[current];
                 current++;
             }
-            for (int i = 24; i < 28; i++)
+            for (int i = 38; i < 42; i++)
             {
                 this.vbPacket[i] = 0x00;
             }
@@ -92,6 +103,7 @@ namespace N3tShark
             if (ethcard.BindAdapter(adapters[AdapterIndex].AdapterID) == false)
             {
                 MessageBox.Show("Could not bind to the adapter!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                ethcard.CloseDriver();
                 return null;
             }
             else
@@ -108,7 +120,7 @@ namespace N3tShark
                     {
                         // Opcode 4 is the reverse reply; any other frame read is ignored and
                         // reading goes on.
-                        if ((Received_Packet[6] == 0) && (Received_Packet[7] == 0x04))
+                        if ((Received_Packet[20] == 0) && (Received_Packet[21] == 0x04))
                         {
                             bResponsePacket = true;
                         }
@@ -117,8 +129,8 @@ namespace N3tShark
                 if (bResponsePacket)
                 {
                     this.vbTargetIPAddress = new byte[4];
-                    // The reply's target IP sits at bytes 24-27.
-                    int current = 24;
+                    // The reply's target IP sits at bytes 38-41.
+                    int current = 38;
                     for (int i = 0; i < vbTargetIPAddress.Length; i++)
                     {
                         this.vbTargetIPAddress[i] = Received_Packet[current];

@@ -22,6 +22,7 @@ namespace N3tShark
 					packet[i*6 + j] = mac[j];
 
 			client.Send(packet, packet.Length);
+			client.Close();
 		}
 
 	}

@@ -1,13 +1,13 @@
 // Stand-in for WMI (System.Management), which needs Windows; Mono's own throws NotImplementedException.
 // Each network interface of this host is one instance, whose "MacAddress" is its hardware address
-// written as WMI writes it (00:00:5E:00:53:01), null where it has none.
+// written as WMI writes it (00:00:5E:00:53:01), null where it has none. It holds nothing to release.
 using System;
 using System.Collections.Generic;
 using System.Net.NetworkInformation;
 
 namespace System.Management
 {
-	public class ManagementClass
+	public class ManagementClass : IDisposable
 	{
 		public ManagementClass(string strPath)
 		{
@@ -23,13 +23,20 @@ namespace System.Management
 			}
 			return objMOC;
 		}
+
+		public void Dispose()
+		{
+		}
 	}
 
-	public class ManagementObjectCollection : List<ManagementObject>
+	public class ManagementObjectCollection : List<ManagementObject>, IDisposable
 	{
+		public void Dispose()
+		{
+		}
 	}
 
-	public class ManagementObject
+	public class ManagementObject : IDisposable
 	{
 		private string strMacAddress;
 
@@ -41,6 +48,10 @@ namespace System.Management
 		public object this[string strName]
 		{
 			get { return strName == "MacAddress" ? strMacAddress : null; }
+		}
+
+		public void Dispose()
+		{
 		}
 	}
 }

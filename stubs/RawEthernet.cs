@@ -1,5 +1,6 @@
 // Stand-in for the NDIS protocol driver and its wrapper classes, which need Windows: a Linux packet
-// socket for RARP frames (AF_PACKET, SOCK_DGRAM, so the kernel adds and strips the Ethernet header).
+// socket for RARP frames (AF_PACKET, SOCK_RAW, so frames are written and read whole, Ethernet header
+// included, as through the driver).
 using System;
 using System.Linq;
 using System.Net.NetworkInformation;
@@ -34,7 +35,7 @@ namespace N3tShark
 
 		public RawEthernet()
 		{
-			iSocket = socket(AF_PACKET, 2, ETH_P_RARP_NETWORK_ORDER);
+			iSocket = socket(AF_PACKET, 3, ETH_P_RARP_NETWORK_ORDER);
 		}
 
 		public bool IsDriverOpen
@@ -52,7 +53,7 @@ namespace N3tShark
 		public bool BindAdapter(string strAdapterID)
 		{
 			// sockaddr_ll: family, protocol, interface index, hardware type, packet type, address
-			// length, then the address that DoWrite sends to, ff:ff:ff:ff:ff:ff.
+			// length, then an address, which SOCK_RAW ignores: DoWrite's frame holds its own.
 			int iIndex = if_nametoindex(strAdapterID);
 			BitConverter.GetBytes((ushort)AF_PACKET).CopyTo(vbAddress, 0);
 			BitConverter.GetBytes(ETH_P_RARP_NETWORK_ORDER).CopyTo(vbAddress, 2);

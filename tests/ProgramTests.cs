@@ -37,9 +37,11 @@ namespace N3tShark
 			string [] vsLines = strOutput.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
 			Assert.Equal("198.51.100.10", vsLines[0]);
 			Assert.Equal("---- BEGIN DUMP ----", vsLines[1]);
-			Assert.StartsWith("0000  00 01 08 00 06 04 00 04 ", vsLines[2]);
-			Assert.StartsWith("0010  ", vsLines[3]);
-			Assert.Equal("---- END DUMP ------", vsLines[4]);
+			// The whole reply frame: Ethernet header to host A from host B, type RARP, then opcode 4.
+			Assert.StartsWith("0000  00 00 5E 00 53 01 00 00 5E 00 53 02 80 35 00 01 ", vsLines[2]);
+			Assert.StartsWith("0010  08 00 06 04 00 04 ", vsLines[3]);
+			Assert.StartsWith("0020  ", vsLines[4]);
+			Assert.Equal("---- END DUMP ------", vsLines[5]);
 		}
 
 		[Fact]
