@@ -52,15 +52,12 @@ namespace N3tShark
 
 		public bool BindAdapter(string strAdapterID)
 		{
-			// sockaddr_ll: family, protocol, interface index, hardware type, packet type, address
-			// length, then an address, which SOCK_RAW ignores: DoWrite's frame holds its own.
+			// sockaddr_ll: family, protocol, interface index; the rest stays zero, as SOCK_RAW takes
+			// the destination from DoWrite's frame.
 			int iIndex = if_nametoindex(strAdapterID);
 			BitConverter.GetBytes((ushort)AF_PACKET).CopyTo(vbAddress, 0);
 			BitConverter.GetBytes(ETH_P_RARP_NETWORK_ORDER).CopyTo(vbAddress, 2);
 			BitConverter.GetBytes(iIndex).CopyTo(vbAddress, 4);
-			vbAddress[11] = 6;
-			for(int i = 12; i < 18; i++)
-				vbAddress[i] = 0xFF;
 			return (iIndex != 0) && (bind(iSocket, vbAddress, vbAddress.Length) == 0);
 		}
 
