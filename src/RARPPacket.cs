@@ -184,10 +184,10 @@ namespace N3tShark
 
 			for(int i = 0; i < vbMac.Length; i++)
 			{
-				char [] vb = new char[2];
-				vb[0] = strMac[i*2];
-				vb[1] = strMac[i*2+1];
-				string strHex = new string(vb);
+				char [] vcHex = new char[2];
+				vcHex[0] = strMac[i*2];
+				vcHex[1] = strMac[i*2+1];
+				string strHex = new string(vcHex);
 				vbMac[i] = byte.Parse(strHex, System.Globalization.NumberStyles.HexNumber);
 			}
 
