@@ -31,9 +31,7 @@ namespace N3tShark
             // the native call takes.
             SendARP((int)ipaDestination.Address, (int)ipaSource.Address, vbMACAddress, ref iPhysicAddressLength);
 
-            string mac = BitConverter.ToString(this.vbMACAddress, 0, 6);
-
-            return mac;
+            return BitConverter.ToString(this.vbMACAddress, 0, 6);
         }
 
 		public byte [] MACAddress

@@ -99,8 +99,7 @@ namespace N3tShark
 			}
             AdaptersInfo[] adapters = ethcard.EnumerateAdapters();
             // Only the first adapter listed by the driver is used.
-            int AdapterIndex = 0;
-            if (ethcard.BindAdapter(adapters[AdapterIndex].AdapterID) == false)
+            if (ethcard.BindAdapter(adapters[0].AdapterID) == false)
             {
                 MessageBox.Show("Could not bind to the adapter!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 ethcard.CloseDriver();
