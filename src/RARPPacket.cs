@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Windows.Forms;
-using N3tShark;
 using System.Management;
 using System.Text.RegularExpressions;
 
